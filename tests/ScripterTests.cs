@@ -26,6 +26,22 @@ namespace Scripter.Tests
 		}
 	}
 
+	public class OutputItem : RunProgram
+	{
+		private string output;
+		public string Output
+		{
+			get { return output; }
+			set { output = value; }
+		}
+
+		public override bool ProcessOutput(string output)
+		{
+			Output = output;
+			return true;
+		}
+	}
+
 	public class ScripterTests
 	{
 		private List<string> events = new List<string>();
@@ -54,9 +70,9 @@ namespace Scripter.Tests
 			return new ScriptEngine().Run(script, new OnOutputDelegate(Add), new OnOutputDelegate(errors.Add));
 		}
 
-		private static RunProgram Program(string path, string arguments)
+		private static OutputItem Program(string path, string arguments)
 		{
-			RunProgram item = new RunProgram();
+			OutputItem item = new OutputItem();
 			item.ExecutablePath = path;
 			item.ExecutableArguments = arguments;
 			return item;
@@ -72,9 +88,11 @@ namespace Scripter.Tests
 		[Fact]
 		public void ScriptRunsItemsInOrderWithMacrosApplied()
 		{
-			Assert.True(RunScript(Program("echo", "link $(WHO)"), Write("write $(WHO)")));
+			OutputItem last = Program("echo", "two");
+			Assert.True(RunScript(Program("echo", "link $(WHO)"), Write("write $(WHO)"), last));
 			Assert.Equal(new string[] { "start echo link $(WHO)", "link Scripter", "done True",
-				"start Scripter.Tests.WriteItem", "write Scripter", "done True", "script True" }, events);
+				"start Scripter.Tests.WriteItem", "write Scripter", "done True", "start echo two", "two", "done True", "script True" }, events);
+			Assert.Equal("two" + Environment.NewLine, last.Output);
 			Assert.Empty(errors);
 		}
 
@@ -123,6 +141,7 @@ namespace Scripter.Tests
 			string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(directory);
 			File.Copy(typeof(RunProgram).Assembly.Location, Path.Combine(directory, "Example.dll"));
+			File.WriteAllText(Path.Combine(directory, "Example.pdb"), "");
 			WorkItemLoader.LoadFile(typeof(Script).Assembly.Location);
 			WorkItemLoader.LoadDirectory(directory);
 			Assert.DoesNotContain(typeof(WriteItem), WorkItemLoader.WorkItemTypes);

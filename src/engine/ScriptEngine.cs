@@ -100,10 +100,11 @@ namespace Scripter
                 {
                     string currentValue = properties[X].GetValue(item) as string;
                     string newValue = currentValue;
-                    foreach (KeyValuePair<string, string> macro in macros)
-                    {
-                        newValue = newValue.Replace(macro.Key, macro.Value);
-                    }
+                    if (newValue != null)
+                        foreach (KeyValuePair<string, string> macro in macros)
+                        {
+                            newValue = newValue.Replace(macro.Key, macro.Value);
+                        }
                     properties[X].SetValue(retval, newValue);
                 }
                 else
@@ -142,6 +143,7 @@ namespace Scripter
 
                 Process proc = new Process();
                 proc.StartInfo = startInfo;
+                output = "";
                 proc.OutputDataReceived += new DataReceivedEventHandler(proc_OutputDataReceived);
                 proc.ErrorDataReceived += new DataReceivedEventHandler(proc_OutputDataReceived);
                 proc.Start();
@@ -173,7 +175,7 @@ namespace Scripter
                 return;
             StandardOutput(e.Data);
             outputMutex.WaitOne();
-            output += e.Data;
+            output += e.Data + Environment.NewLine;
             outputMutex.ReleaseMutex();
         }
 

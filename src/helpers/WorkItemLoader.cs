@@ -37,7 +37,7 @@ namespace Scripter
         /// <param name="directoryPath">Directory containing the dll's to load</param>
         public static void LoadDirectory(string directoryPath)
         {
-            string[] dirs = Directory.GetFiles(directoryPath);
+            string[] dirs = Directory.GetFiles(directoryPath, "*.dll");
             foreach (string file in dirs)
                 LoadFileNoClear(file);
         }
