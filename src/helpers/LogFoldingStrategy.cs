@@ -50,10 +50,10 @@ namespace Scripter
             
             foreach (Match match in matches)
             {
-                int startLines = document.GetLineSegmentForOffset(match.Index).LineNumber;
-                int endLines = document.GetLineSegmentForOffset(match.Index + match.Length).LineNumber;
+                int startLine = document.GetLineSegmentForOffset(match.Index).LineNumber;
+                int endLine = document.GetLineSegmentForOffset(match.Index + match.Length).LineNumber;
                 int length = Delimiter.Length + EndMarker.Length + Delimiter.Length + Environment.NewLine.Length;
-                FoldMarker marker = new FoldMarker(document, startLines, 0, endLines, length, FoldType.Region, match.Groups["name"].Value);
+                FoldMarker marker = new FoldMarker(document, startLine, 0, endLine, length, FoldType.Region, match.Groups["name"].Value);
                 retval.Add(marker);
             }
             

@@ -37,8 +37,8 @@ namespace Scripter
         /// <param name="directoryPath">Directory containing the dll's to load</param>
         public static void LoadDirectory(string directoryPath)
         {
-            string[] dirs = Directory.GetFiles(directoryPath, "*.dll");
-            foreach (string file in dirs)
+            string[] files = Directory.GetFiles(directoryPath, "*.dll");
+            foreach (string file in files)
                 LoadFileNoClear(file);
         }
         
