@@ -98,8 +98,7 @@ namespace Scripter
             {
                 if (properties[X].PropertyType == typeof(string))
                 {
-                    string currentValue = properties[X].GetValue(item) as string;
-                    string newValue = currentValue;
+                    string newValue = properties[X].GetValue(item) as string;
                     if (newValue != null)
                         foreach (KeyValuePair<string, string> macro in macros)
                         {
