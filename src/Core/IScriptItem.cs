@@ -20,7 +20,7 @@ namespace Core
 	public delegate void OnDoneDelegate(bool success, IScriptItem item);
 
 	/// <summary>
-	/// Class <c>IScriptItem</c>. Base of scripts and work items. The engine copies an item through its public properties, so string properties are never null
+	/// Class <c>IScriptItem</c>. Base of scripts and work items. The engine copies an item through its public properties
 	/// </summary>
 	public abstract class IScriptItem
 	{
